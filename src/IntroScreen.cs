@@ -81,12 +81,12 @@ namespace Ixmetix
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
             if (introStartTime == -1)
             {
-                // Uses real time rather than game time, so the schedule follows the wall clock.
-                introStartTime = (int)Math.Floor(gameTime.TotalRealTime.TotalMilliseconds);
+                // Uses total game time, which follows the wall clock while frames keep up.
+                introStartTime = (int)Math.Floor(gameTime.TotalGameTime.TotalMilliseconds);
                 introMusic.Play();
             }
 
-            int currenttime = (int)Math.Floor(gameTime.TotalRealTime.TotalMilliseconds) - introStartTime;
+            int currenttime = (int)Math.Floor(gameTime.TotalGameTime.TotalMilliseconds) - introStartTime;
 
             fadein = (currenttime < fadeInEnd);
 
@@ -130,11 +130,11 @@ namespace Ixmetix
                 ScreenManager.Game.GraphicsDevice.Clear(Color.Black);
             }
 
-            sb.Begin();
+            sb.Begin(0, BlendState.NonPremultiplied);
             sb.Draw(
                 logoFrames[frame],
                 new Rectangle(0, 0, vp.Width, vp.Height),
-                new Color(255, 255, 255, (byte)Math.Floor(MathHelper.SmoothStep(0, 255, fadeProgress))));
+                new Color(255, 255, 255, (int)Math.Floor(MathHelper.SmoothStep(0, 255, fadeProgress))));
             sb.End();
 
             // Music volume follows the same smoothed fade as the logo alpha.

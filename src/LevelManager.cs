@@ -489,7 +489,7 @@ namespace Ixmetix
 				else if( status == TileStatus.Item && characters[charid].charname == CharName.Tehanu)
 				{
 					List<Item> itempush;
-					itempush = item.CanMove(this, deltax, deltay, null, charid);
+					itempush = item.CanMove(this, deltax, deltay, null, new int[] { charid });
 					if(itempush != null)
 					{
 						Boolean cpush = false;
@@ -550,7 +550,7 @@ namespace Ixmetix
 						if(itempull != null)
 						{
 							List<Item> itempush;
-							itempush = itempull.CanMove(this, deltax, deltay, null, charid);
+							itempush = itempull.CanMove(this, deltax, deltay, null, new int[] { charid });
 							if(itempush != null)
 							{
 								// Here cpush means "something heavy is in the chain", the opposite

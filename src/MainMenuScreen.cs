@@ -38,12 +38,12 @@ namespace Ixmetix
             this.buttons.Add(new MenuButton(
                 new Microsoft.Xna.Framework.Rectangle(1000, 675, 50, 50),
                 "Credits",
-                Microsoft.Xna.Framework.Graphics.Color.Wheat,
+                Microsoft.Xna.Framework.Color.Wheat,
                 handler_credits));
             this.buttons.Add(new MenuButton(
                 new Microsoft.Xna.Framework.Rectangle(1000, 750, 50, 50),
                 "Exit",
-                Microsoft.Xna.Framework.Graphics.Color.Wheat,
+                Microsoft.Xna.Framework.Color.Wheat,
                 handler_exit));
         }
 
@@ -131,9 +131,9 @@ namespace Ixmetix
         public override void Draw(Microsoft.Xna.Framework.GameTime gameTime)
         {
             Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
-            spriteBatch.GraphicsDevice.Clear(Microsoft.Xna.Framework.Graphics.Color.Black);
+            spriteBatch.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
             spriteBatch.Begin();
-            spriteBatch.Draw(this.background, Microsoft.Xna.Framework.Vector2.Zero, null, Microsoft.Xna.Framework.Graphics.Color.White, 0, Microsoft.Xna.Framework.Vector2.Zero, this.scale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
+            spriteBatch.Draw(this.background, Microsoft.Xna.Framework.Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Microsoft.Xna.Framework.Vector2.Zero, this.scale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
             foreach (IMenuButton btn in buttons) {
                 btn.Draw(spriteBatch, scale);
             }
