@@ -16,8 +16,8 @@ namespace Ixmetix
         public int levelid;
 
         /// <summary>
-        /// Board snapshots. A clone is pushed after each successful move, and Back pops the most
-        /// recent one.
+        /// Board snapshots. A clone of the board from before each successful move is pushed, and
+        /// Back pops the most recent one.
         /// </summary>
         Stack<Board> history = new Stack<Board>();
 
@@ -107,6 +107,7 @@ namespace Ixmetix
                 } while (board.characters[activechar] == null);
             }
 
+            Board before = (Board)board.Clone();
             bool moved = false;
 
             if (InputManager.IsKeyTriggered(Keys.Up))
@@ -164,7 +165,7 @@ namespace Ixmetix
 
 
             if (moved)
-                history.Push((Board)board.Clone());
+                history.Push(before);
         }
 
         public override void Draw(GameTime gameTime)
