@@ -27,7 +27,7 @@ namespace Ixmetix
 
             // Set before any texture is loaded or any screen reads progress.
             TileSet.game = this;
-            Storage.path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Ixmetix");
+            Storage.path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Ixmetix");
             Directory.CreateDirectory(Storage.path);
 
             // The audio engine comes first, since screens fetch their cues in LoadContent.
