@@ -75,11 +75,9 @@ namespace Ixmetix.Tests
                 Assert.Equal(4, b.characters[1].x);
 
                 // Only Tehanu pushes.
-                Place(b.characters[1], 1, 9, Direction.Right);
                 Place(b.characters[0], 1, 9, Direction.Right);
                 Item barrel;
                 b.GetStatus(-1, 2, 9, out barrel);
-                b.characters[1] = null;
                 Assert.False(b.MoveChar(0, Direction.Right));
                 Assert.Equal((1, 2), (b.characters[0].x, barrel.x));
             });
