@@ -1,5 +1,6 @@
 namespace Ixmetix {
     using System;
+    using System.Collections.Generic;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
 
@@ -13,6 +14,11 @@ namespace Ixmetix {
         AudioEngine audioEngine;
         WaveBank waveBank;
         SoundBank soundBank;
+
+        /// <summary>
+        /// The cue last started by Play under each name, so Stop can reach it.
+        /// </summary>
+        Dictionary<string, Cue> played = new Dictionary<string, Cue>();
 
         private AudioManager(Game game) : base(game) {
         }
@@ -55,14 +61,19 @@ namespace Ixmetix {
         }
 
         public void Play(string cueName) {
-            this.soundBank.PlayCue(cueName);
+            Cue cue = this.soundBank.GetCue(cueName);
+            cue.Play();
+            this.played[cueName] = cue;
         }
 
         /// <summary>
-        /// Fetches a fresh cue, which is then stopped.
+        /// Stops the cue last started by Play under this name; a name never played is ignored.
         /// </summary>
         public void Stop(string cueName) {
-            this.soundBank.GetCue(cueName).Stop(AudioStopOptions.Immediate);
+            Cue cue;
+            if(this.played.TryGetValue(cueName, out cue)) {
+                cue.Stop(AudioStopOptions.Immediate);
+            }
         }
 
         /// <summary>

@@ -54,6 +54,7 @@ namespace Ixmetix {
 
         private void CreditsScreen_Exiting(object sender, System.EventArgs e) {
             this.music.Stop(AudioStopOptions.Immediate);
+            this.music.Dispose();
         }
 
         public override void LoadContent() {

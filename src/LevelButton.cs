@@ -42,8 +42,9 @@ namespace Ixmetix {
             // Converts screen pixels back to unscaled map pixels so the hit test uses the same
             // space as pos.
             scale = 1 / scale;
-            float d = Vector2.Distance(new Vector2(InputManager.currentMouseState.X * scale, InputManager.currentMouseState.Y * scale), pos);
-            // Hit area is a circle with a 64 px radius in map pixels around pos.
+            float d = Vector2.Distance(new Vector2(InputManager.currentMouseState.X * scale, InputManager.currentMouseState.Y * scale), pos + new Vector2(unsolved.Width, unsolved.Height) / 2);
+            // Hit area is a circle with a 64 px radius in map pixels around the centre of the
+            // marker, which is drawn with its top-left corner at pos.
             if(d < radius) {
                 GameScreen screen = new LevelScreen(levelid);
                 screen.Exiting += levelscreen_Exiting;

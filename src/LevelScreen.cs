@@ -66,9 +66,12 @@ namespace Ixmetix
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
-            // Loops the level music by replaying it whenever it stops after it has started.
+            // Loops the level music by playing a new cue of it whenever the last one stops after
+            // it has started, as a played cue cannot be played again.
             if (musicstarted && !levelMusic.IsPlaying)
             {
+                levelMusic.Dispose();
+                levelMusic = AudioManager.Instance.GetCue("IngameMusic");
                 levelMusic.Play();
             }
 

@@ -35,6 +35,14 @@ namespace Ixmetix.Tests
                 game.Click(gameTime, 430, 512);
                 Assert.Equal(3, Assert.IsType<LevelScreen>(game.Top).levelid);
 
+                // Marker 1 is drawn from (150, 775) to (214, 839): beside it nothing opens,
+                // near its lower-right corner it does.
+                game.Show(map);
+                game.Click(gameTime, 80, 581);
+                Assert.Same(map, game.Top);
+                game.Click(gameTime, 157, 626);
+                Assert.Equal(1, Assert.IsType<LevelScreen>(game.Top).levelid);
+
                 game.Show(map);
                 game.Click(gameTime, 768, 524);
                 Assert.IsType<CreditsScreen>(game.Top);
@@ -73,6 +81,18 @@ namespace Ixmetix.Tests
             }
             Assert.True(second);
             game.Run(gameTime => Assert.True(GameFixture.Field<Cue>(map, "music1").IsDisposed));
+        }
+
+        [Fact]
+        public void ASoundPlayedByNameStopsByName()
+        {
+            game.Run(gameTime =>
+            {
+                AudioManager.Instance.Play("Fall");
+                AudioManager.Instance.Stop("Fall");
+                AudioEngine engine = GameFixture.Field<AudioEngine>(AudioManager.Instance, "audioEngine");
+                Assert.DoesNotContain(GameFixture.Field<List<Cue>>(engine, "ActiveCues"), cue => cue.Name == "Fall" && cue.IsPlaying);
+            });
         }
 
         [Fact]
