@@ -22,9 +22,7 @@ namespace Ixmetix {
             this.x = x;
             this.y = y;
             this.texture = TileSet.game.Content.Load<Texture2D>(@"Textures\Items\" + texture);
-            this.shape = new bool[width, height];
-            // The caller's array replaces the one just allocated, so the shape is shared rather
-            // than copied.
+            // The caller's array is kept, so the shape is shared rather than copied.
             this.shape = shape;
             this.heavy = heavy;
         }

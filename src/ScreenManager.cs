@@ -54,8 +54,6 @@ namespace Ixmetix
 
         protected override void LoadContent()
         {
-            ContentManager content = Game.Content;
-
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
             foreach (GameScreen screen in screens)

@@ -27,7 +27,7 @@ namespace Ixmetix
             this.effects = effects;
 
             // Loads and caches the sheet now, so it is not loaded on first draw.
-            TileSet ts = TileSet.GetTileSet(name);
+            TileSet.GetTileSet(name);
         }
     }
 
