@@ -492,7 +492,6 @@ namespace Ixmetix
 					itempush = item.CanMove(this, deltax, deltay, null, new int[] { charid });
 					if(itempush != null)
 					{
-						Boolean cpush = false;
 						Boolean heavy = false;
 						foreach(Item i in itempush)
 							if(i.heavy)
@@ -502,9 +501,6 @@ namespace Ixmetix
 							}
 
 						if(!heavy)
-							cpush = true;
-
-						if(cpush)
 						{
 							canmove = true;
 							moved = true;
@@ -553,18 +549,17 @@ namespace Ixmetix
 							itempush = itempull.CanMove(this, deltax, deltay, null, new int[] { charid });
 							if(itempush != null)
 							{
-								// Here cpush means "something heavy is in the chain", the opposite
-								// of the push branch above. A heavy item anywhere in the chain
-								// stops the pull, and only the pull; the character still moves.
-								Boolean cpush = false;
+								// A heavy item anywhere in the chain stops the pull, and only the
+								// pull; the character still moves.
+								Boolean heavy = false;
 								foreach(Item i in itempush)
 									if(i.heavy)
 									{
-										cpush = true;
+										heavy = true;
 										break;
 									}
 
-								if(!cpush)
+								if(!heavy)
 								{
 									moved = true;
 									foreach(Item i in itempush)
