@@ -75,8 +75,8 @@ namespace Ixmetix {
 
             bool cont = true;
             // The loops stop at the first blocking cell.
-            for(int cx = 0; cx < width && cont != false; ++cx) {
-                for(int cy = 0; cy < height && cont != false; ++cy) {
+            for(int cx = 0; cx < width && cont; ++cx) {
+                for(int cy = 0; cy < height && cont; ++cy) {
                     if(shape[cy, cx]) {
                         Item item;
                         int charid;

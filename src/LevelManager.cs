@@ -647,14 +647,14 @@ namespace Ixmetix
 					if(dir == 90)
 					{
 						Int32 odeltax = newdeltax;
-						newdeltax = newdeltay == 0 ? 0 : -newdeltay;
-						newdeltay = odeltax == 0 ? 0 : odeltax;
+						newdeltax = -newdeltay;
+						newdeltay = odeltax;
 					}
 					else
 					{
 						Int32 odeltax = newdeltax;
-						newdeltax = newdeltay == 0 ? 0 : newdeltay;
-						newdeltay = odeltax == 0 ? 0 : -odeltax;
+						newdeltax = newdeltay;
+						newdeltay = -odeltax;
 					}
 
 					xnewdeltax += newdeltax;
