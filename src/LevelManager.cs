@@ -376,7 +376,7 @@ namespace Ixmetix
 					foreach(Item i in items)
 						i.Draw(spriteBatch, sx, sy, factor);
 
-					for(Int32 i = 0; i < 3; i++)
+					for(Int32 i = 0; i < characters.Length; i++)
 					{
 						if(characters[i] != null)
 						characters[i].Draw(spriteBatch, sx, sy, factor, i == ls.activechar);

@@ -132,7 +132,7 @@ namespace Ixmetix
 
             // A level is cleared when every character slot is empty.
             bool anychar = false;
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < board.characters.Length; i++)
             {
                 if (board.characters[i] != null)
                 {
