@@ -2,8 +2,10 @@ namespace Ixmetix
 {
     using System;
     using System.Collections.Generic;
+    using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Graphics;
+    using Microsoft.Xna.Framework.Input;
 
     /// <summary>
     /// Map menu: seven level markers placed in map pixel coordinates plus Credits and Exit, all
@@ -25,25 +27,25 @@ namespace Ixmetix
             this.TransitionOnTime = TimeSpan.FromSeconds(0.5f);
             // A zero off-time makes ExitScreen remove this screen immediately.
             this.TransitionOffTime = TimeSpan.FromSeconds(0f);
-            this.buttons = new System.Collections.Generic.List<IMenuButton>();
+            this.buttons = new List<IMenuButton>();
             // Positions are in unscaled map pixels; the buttons scale them with the same factor as
             // the background.
-            this.buttons.Add(new LevelButton(new Microsoft.Xna.Framework.Vector2(150, 775), 1, handler_level));
-            this.buttons.Add(new LevelButton(new Microsoft.Xna.Framework.Vector2(280, 590), 2, handler_level));
-            this.buttons.Add(new LevelButton(new Microsoft.Xna.Framework.Vector2(570, 680), 3, handler_level));
-            this.buttons.Add(new LevelButton(new Microsoft.Xna.Framework.Vector2(530, 550), 4, handler_level));
-            this.buttons.Add(new LevelButton(new Microsoft.Xna.Framework.Vector2(920, 375), 5, handler_level));
-            this.buttons.Add(new LevelButton(new Microsoft.Xna.Framework.Vector2(1120, 160), 6, handler_level));
-            this.buttons.Add(new LevelButton(new Microsoft.Xna.Framework.Vector2(1130, 400), 7, handler_level));
+            this.buttons.Add(new LevelButton(new Vector2(150, 775), 1, handler_level));
+            this.buttons.Add(new LevelButton(new Vector2(280, 590), 2, handler_level));
+            this.buttons.Add(new LevelButton(new Vector2(570, 680), 3, handler_level));
+            this.buttons.Add(new LevelButton(new Vector2(530, 550), 4, handler_level));
+            this.buttons.Add(new LevelButton(new Vector2(920, 375), 5, handler_level));
+            this.buttons.Add(new LevelButton(new Vector2(1120, 160), 6, handler_level));
+            this.buttons.Add(new LevelButton(new Vector2(1130, 400), 7, handler_level));
             this.buttons.Add(new MenuButton(
-                new Microsoft.Xna.Framework.Rectangle(1000, 675, 50, 50),
+                new Rectangle(1000, 675, 50, 50),
                 "Credits",
-                Microsoft.Xna.Framework.Color.Wheat,
+                Color.Wheat,
                 handler_credits));
             this.buttons.Add(new MenuButton(
-                new Microsoft.Xna.Framework.Rectangle(1000, 750, 50, 50),
+                new Rectangle(1000, 750, 50, 50),
                 "Exit",
-                Microsoft.Xna.Framework.Color.Wheat,
+                Color.Wheat,
                 handler_exit));
         }
 
@@ -62,7 +64,7 @@ namespace Ixmetix
             AudioManager.Instance.SetVolume("MainMenu", 1);
         }
 
-        private void handler_credits(object sender, System.EventArgs e) {
+        private void handler_credits(object sender, EventArgs e) {
             // Muted for the credits, which play their own cue; credits_Exiting restores it.
             AudioManager.Instance.SetVolume("MainMenu", 0);
             GameScreen screen = new CreditsScreen();
@@ -74,7 +76,7 @@ namespace Ixmetix
             AudioManager.Instance.SetVolume("MainMenu", 1);
         }
 
-        private void handler_exit(object sender, System.EventArgs e) {
+        private void handler_exit(object sender, EventArgs e) {
             this.ExitScreen();
         }
 
@@ -83,9 +85,9 @@ namespace Ixmetix
             this.music1 = AudioManager.Instance.GetCue("MainMenu1");
             this.music2 = AudioManager.Instance.GetCue("MainMenu2");
 
-            this.background = this.ScreenManager.Game.Content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(@"Textures\Menu\MainMenuMap");
+            this.background = this.ScreenManager.Game.Content.Load<Texture2D>(@"Textures\Menu\MainMenuMap");
             float width, height;
-            Microsoft.Xna.Framework.Graphics.Viewport view = TileSet.game.GraphicsDevice.Viewport;
+            Viewport view = TileSet.game.GraphicsDevice.Viewport;
             width = view.Width;
             height = TileSet.game.GraphicsDevice.Viewport.Height;
             // Fits the whole map into the viewport while keeping its aspect ratio; example:
@@ -95,19 +97,19 @@ namespace Ixmetix
             this.scale = Math.Min(scale, 1f);
         }
 
-        public override void Update(Microsoft.Xna.Framework.GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
             // Input and music progress pause while a popup or other screen has focus.
             if (otherScreenHasFocus) {
                 return;
             }
-            if (InputManager.IsKeyTriggered(Microsoft.Xna.Framework.Input.Keys.Escape)) {
+            if (InputManager.IsKeyTriggered(Keys.Escape)) {
                 this.ExitScreen();
             }
             // Acts on the press edge only, so a held button does not click every frame.
-            if (InputManager.currentMouseState.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Pressed
-                && InputManager.previousMouseState.LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Released) {
+            if (InputManager.currentMouseState.LeftButton == ButtonState.Pressed
+                && InputManager.previousMouseState.LeftButton == ButtonState.Released) {
                 // Stops at the first button hit, so overlapping buttons never fire twice.
                 foreach (IMenuButton btn in buttons) {
                     if (btn.CheckClick(scale)) {
@@ -128,12 +130,12 @@ namespace Ixmetix
             }
         }
 
-        public override void Draw(Microsoft.Xna.Framework.GameTime gameTime)
+        public override void Draw(GameTime gameTime)
         {
-            Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
-            spriteBatch.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
+            SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
+            spriteBatch.GraphicsDevice.Clear(Color.Black);
             spriteBatch.Begin();
-            spriteBatch.Draw(this.background, Microsoft.Xna.Framework.Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Microsoft.Xna.Framework.Vector2.Zero, this.scale, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
+            spriteBatch.Draw(this.background, Vector2.Zero, null, Color.White, 0, Vector2.Zero, this.scale, SpriteEffects.None, 0);
             foreach (IMenuButton btn in buttons) {
                 btn.Draw(spriteBatch, scale);
             }
