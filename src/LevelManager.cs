@@ -26,7 +26,7 @@ namespace Ixmetix
 		/// </summary>
 		public static LevelStatus LoadLS()
 		{
-			string filename = System.IO.Path.Combine(path, "levels.sav");
+			string filename = Path.Combine(path, "levels.sav");
 			FileStream stream;
 			try
 			{
@@ -53,7 +53,7 @@ namespace Ixmetix
 
 		public static void SaveLS(LevelStatus status)
 		{
-			string filename = System.IO.Path.Combine(path, "levels.sav");
+			string filename = Path.Combine(path, "levels.sav");
 			// OpenOrCreate does not truncate. Bytes past the 7 written, if the file was longer,
 			// are kept.
 			FileStream stream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Write);
