@@ -13,7 +13,7 @@ namespace Ixmetix {
         /// <summary>
         /// Tile in front of Tenar in her facing direction; other characters return -1.
         /// </summary>
-        public int xx {
+        public int secondx {
             get {
                 if(this.charname == CharName.Tenar) {
                     return this.x + (this.direction == Direction.Left ? -1 : this.direction == Direction.Right ? 1 : 0);
@@ -26,7 +26,7 @@ namespace Ixmetix {
         /// <summary>
         /// Row of the tile in front of Tenar; -1 for other characters.
         /// </summary>
-        public int xy {
+        public int secondy {
             get {
                 if(this.charname == CharName.Tenar) {
                     return this.y + (this.direction == Direction.Up ? -1 : this.direction == Direction.Down ? 1 : 0);

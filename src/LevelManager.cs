@@ -439,7 +439,7 @@ namespace Ixmetix
 				// block itself while turning. That also means Tenar ignores other characters'
 				// second tiles. charid -1 means no character is asking.
 				if(charid == -1 || characters[charid].charname != CharName.Tenar)
-					if(c.xx == x && c.xy == y)
+					if(c.secondx == x && c.secondy == y)
 						return TileStatus.Character;
 			}
 
@@ -579,7 +579,7 @@ namespace Ixmetix
 					// A character that reaches the exit is removed by setting its slot to null.
 					// Every later use of characters[i] has to allow for null. Tenar also leaves
 					// when its second tile lands on the exit.
-					if(newx == ex && newy == ey || (characters[charid].charname == CharName.Tenar && characters[charid].xx == ex && characters[charid].xy == ey))
+					if(newx == ex && newy == ey || (characters[charid].charname == CharName.Tenar && characters[charid].secondx == ex && characters[charid].secondy == ey))
 						characters[charid] = null;
 
 					Boolean itemfall = false;
@@ -636,11 +636,11 @@ namespace Ixmetix
 
                 if (characters[charid].charname == CharName.Tenar)
 				{
-					// Tenar covers two tiles, x/y and xx/xy. This offset from the head to the
-					// second tile is rotated a quarter turn; then both the tile beside the head
-					// and the tile diagonal from it must be Free.
-					Int32 newdeltax = characters[charid].xx - characters[charid].x;
-					Int32 newdeltay = characters[charid].xy - characters[charid].y;
+					// Tenar covers two tiles, x/y and secondx/secondy. This offset from the head
+					// to the second tile is rotated a quarter turn; then both the tile beside the
+					// head and the tile diagonal from it must be Free.
+					Int32 newdeltax = characters[charid].secondx - characters[charid].x;
+					Int32 newdeltay = characters[charid].secondy - characters[charid].y;
 					Int32 xnewdeltax = newdeltax;
 					Int32 xnewdeltay = newdeltay;
 

@@ -141,7 +141,7 @@ namespace Ixmetix.Tests
 
                 Place(tenar, 4, 6, Direction.Left);
                 Assert.True(b.MoveChar(2, Direction.Left));
-                Assert.Equal((3, 6, 2, 6), (tenar.x, tenar.y, tenar.xx, tenar.xy));
+                Assert.Equal((3, 6, 2, 6), (tenar.x, tenar.y, tenar.secondx, tenar.secondy));
 
                 // Turning up sweeps (3, 5), an item, and the other way (3, 7), a wall.
                 Assert.False(b.MoveChar(2, Direction.Up));
@@ -151,7 +151,7 @@ namespace Ixmetix.Tests
                 Place(tenar, 2, 6, Direction.Up);
                 Assert.True(b.MoveChar(2, Direction.Right));
                 Assert.Equal(Direction.Left, tenar.direction);
-                Assert.Equal((1, 6), (tenar.xx, tenar.xy));
+                Assert.Equal((1, 6), (tenar.secondx, tenar.secondy));
             });
         }
 
