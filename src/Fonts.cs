@@ -76,23 +76,23 @@ namespace Ixmetix
 
                     for (; wordIdx < words.Length; wordIdx++)
                     {
-                        string oldline = line;
+                        string longerline = line;
                         // After '.', '?' or '!', two spaces are inserted between words, which
                         // makes sentence breaks wider.
-                        if (oldline.Length < 1)
-                            oldline += words[wordIdx];
-                        else if (oldline[oldline.Length - 1] == '.' || oldline[oldline.Length - 1] == '?' || oldline[oldline.Length - 1] == '!')
-                            oldline += "  " + words[wordIdx];
+                        if (longerline.Length < 1)
+                            longerline += words[wordIdx];
+                        else if (longerline[longerline.Length - 1] == '.' || longerline[longerline.Length - 1] == '?' || longerline[longerline.Length - 1] == '!')
+                            longerline += "  " + words[wordIdx];
                         else
-                            oldline += ' ' + words[wordIdx];
+                            longerline += ' ' + words[wordIdx];
 
                         // The first word is always placed on the line, even if it alone is wider
                         // than maxwidth. This guarantees the loop advances, though such a word
                         // overflows.
-                        if (wordsOnLine > 0 && font.MeasureString(oldline).X > maxwidth)
+                        if (wordsOnLine > 0 && font.MeasureString(longerline).X > maxwidth)
                             break;
 
-                        line = oldline;
+                        line = longerline;
                         wordsOnLine++;
                     }
 
